@@ -145,7 +145,7 @@ public sealed class UninstallerWindow : Form
             return;
         }
         statusLabel.Text = message;
-        progressBar.Value = Math.Clamp(progress, 0, 100);
+        progressBar.Value = Math.Max(0, Math.Min(progress, 100));
     }
 
     private void SetRunning(bool running)
