@@ -28,10 +28,10 @@ public sealed class UninstallerWindow : Form
         ClientSize = new Size(520, 360);
         Font = new Font("Microsoft YaHei UI", 9);
 
-        var icon = Path.Combine(AppContext.BaseDirectory, "JalsaRel.ico");
-        if (File.Exists(icon))
+        var iconPath = Path.Combine(AppContext.BaseDirectory, "JalsaRel.ico");
+        if (File.Exists(iconPath))
         {
-            Icon = new Icon(icon);
+            Icon = new Icon(iconPath);
         }
 
         var title = new Label
