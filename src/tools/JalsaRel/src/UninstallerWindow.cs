@@ -145,7 +145,7 @@ public sealed class UninstallerWindow : Form
             return;
         }
         statusLabel.Text = message;
-        progressBar.Value = Math.Max(0, Math.Min(progress, 100));
+        progressBar.Value = Math.Max(progressBar.Minimum, Math.Min(progress, progressBar.Maximum));
     }
 
     private void SetRunning(bool running)
